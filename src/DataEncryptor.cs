@@ -45,7 +45,7 @@ namespace Dordenor
                         }
                         result.AppendFormat("{0}={1}&", pair[0], value);
                     }
-                    else if(pair.Count() > 0)
+                    else if(pair.Count() > 2)
                     {
                         var last = new StringBuilder();
                         for (int i = 1; i < pair.Length; i++) 
