@@ -26,7 +26,7 @@ public sealed class Site : IDisposable
         for (var wait = Stopwatch.StartNew(); ; Thread.Sleep(500))
         {
             try { Get("PanelRequest.aspx"); return; }
-            catch (HttpRequestException) when (wait.Elapsed.TotalSeconds < 120) { }
+            catch (Exception) when (wait.Elapsed.TotalSeconds < 120) { }
         }
     }
 
@@ -72,7 +72,7 @@ public sealed class Site : IDisposable
     }
 }
 
-// The deployments the tests serve: one a site copy, each started once for all the tests.
+// The deployments the tests serve: each a copy of the site, started once for all the tests.
 public sealed class Sites : IDisposable
 {
     public readonly Site Aplus = new(18080, "Aplus");
