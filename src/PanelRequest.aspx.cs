@@ -31,7 +31,7 @@ namespace Dordenor
 
             //Read dordenor URL from config 
             System.Configuration.ConnectionStringSettings connSetting = System.Configuration.ConfigurationManager.ConnectionStrings["dordenor_url"];
-            string dordenorURL = connSetting.ConnectionString;
+            string dordenorURL = connSetting == null ? null : connSetting.ConnectionString;
             HttpContext.Current.Session["dordenorURL"] = dordenorURL;
 
             //Read ERP type from config 

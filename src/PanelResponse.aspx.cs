@@ -44,7 +44,7 @@ namespace Dordenor
                 //Get full query sting with response
                 string respParm = System.Web.HttpContext.Current.Request.Url.Query.Replace("?", "&");
                 respParm = respParm.Replace("'", "%27");
-                logger.InfoFormat("Page_Load of Dordenor PanelResponse page: Dordenor response is {0}.", respParm);
+                logger.InfoFormat("Page_Load of Dordenor PanelResponse page: Dordenor response is {0}.", new DataEncryptor().Encrypt(respParm));
 
                 //Get response parameters
                 string sessionid = HttpUtility.ParseQueryString(respParm).Get("sessionid");
@@ -196,7 +196,7 @@ namespace Dordenor
                 appObj = new com.infor.sxproxy.SXTokenGenerateAppObject(conn);
                 logger.DebugFormat("SubmitSXe: Connection to SXe appObject established.");
 
-                logger.DebugFormat("SubmitSXe: Dordenor Response is {0}.", returnIntfInf);
+                logger.DebugFormat("SubmitSXe: Dordenor Response is {0}.", new DataEncryptor().Encrypt(returnIntfInf));
 
                 com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable tokenfields = new com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable();
                 com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable retuivet = new com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable();
@@ -206,15 +206,20 @@ namespace Dordenor
                 {
                     logger.DebugFormat("SubmitSXe: Got a returned error of {0}.", returnError);
                 }
-
-                appObj.Dispose();
-                logger.Info("SubmitSXe: SXe appObject disposed.");
-
             }
             catch (Exception ex)
             {
                 logger.ErrorFormat("SubmitSXe: ERROR is {0}", ex.ToString());
                 logger.ErrorFormat("SubmitSXe: StackTrace is {0}", ex.StackTrace);
+            }
+            finally
+            {
+                if (appObj != null)
+                {
+                    appObj.Dispose();
+                    logger.Info("SubmitSXe: SXe appObject disposed.");
+                }
+                conn.ReleaseConnection();
             }
         }
 

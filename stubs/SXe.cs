@@ -13,6 +13,10 @@ namespace Progress.Open4GL.Proxy
         public Connection(string url, string userId, string password, string appServerInfo)
         {
         }
+
+        public void ReleaseConnection()
+        {
+        }
     }
 }
 

@@ -9,9 +9,9 @@ public class AccountTests(Sites sites)
     const string LoginUser = "ctl00$MainContent$LoginUser$";
     const string ChangeUser = "ctl00$MainContent$ChangeUserPassword$ChangePasswordContainerID$";
 
-    HttpResponseMessage Register(HttpClient client, string user)
+    HttpResponseMessage Register(HttpClient client, string user, string returnUrl = "%2FAbout.aspx")
     {
-        const string path = "Account/Register.aspx?ReturnUrl=%2FAbout.aspx";
+        var path = "Account/Register.aspx?ReturnUrl=" + returnUrl;
         return sites.Aplus.Post(client, path, sites.Aplus.Get(path, client), new()
         {
             [Wizard + "ctl02$UserName"] = user,
@@ -52,6 +52,7 @@ public class AccountTests(Sites sites)
 
         Assert.Equal("/About.aspx", Register(client, "ann").Headers.Location?.OriginalString);
         Assert.Contains("Welcome <span>ann</span>!", sites.Aplus.Get("About.aspx", client));
+        Assert.Equal("/", Register(Site.NewClient(), "amy", "http%3A%2F%2Fexample.com%2F").Headers.Location?.OriginalString);
     }
 
     [Fact]

@@ -38,9 +38,11 @@ public class PanelResponseTests(Sites sites)
     [Fact]
     public void Sxe_answer_is_handed_to_the_app_server()
     {
-        var page = sites.Sxe.Get("PanelResponse.aspx?sessionid=1234561%2001&result=0");
+        var page = sites.Sxe.Get("PanelResponse.aspx?sessionid=1234561%2001&result=0&token=abcdefgh12345678");
 
         Assert.Contains("SubmitSXe: SXe appObject disposed.", sites.Sxe.Log);
+        Assert.Contains("Response is &sessionid=1234561%2001&result=0&token=************5678.", sites.Sxe.Log);
+        Assert.DoesNotContain("abcdefgh", sites.Sxe.Log);
         Assert.Contains("return to Infor Distribution SX.e to review results.", page);
     }
 

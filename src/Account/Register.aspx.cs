@@ -13,7 +13,13 @@ namespace Dordenor.Account
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            RegisterUser.ContinueDestinationPageUrl = Request.QueryString["ReturnUrl"];
+            string returnUrl = Request.QueryString["ReturnUrl"];
+
+            //Continue only to a page of this site
+            if (returnUrl != null && returnUrl.StartsWith("/") && !returnUrl.StartsWith("//") && !returnUrl.StartsWith("/\\"))
+            {
+                RegisterUser.ContinueDestinationPageUrl = returnUrl;
+            }
         }
 
         protected void RegisterUser_CreatedUser(object sender, EventArgs e)
