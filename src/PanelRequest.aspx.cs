@@ -27,7 +27,7 @@ namespace Dordenor
         {
             logger.DebugFormat("Starting Page_Load of Dordenor PanelRequest page.");
 
-            DataEncryptor DataEncrytor = new DataEncryptor();
+            DataEncryptor dataEncryptor = new DataEncryptor();
 
             //Read dordenor URL from config 
             System.Configuration.ConnectionStringSettings connSetting = System.Configuration.ConfigurationManager.ConnectionStrings["dordenor_url"];
@@ -47,12 +47,12 @@ namespace Dordenor
                 //Override read erp request parameter from back-end database
                 if (erpType == "Aplus")
                 {
-                    string sendingerp = parmList;
+                    string aplusParmList = parmList;
                     string sessionid = HttpUtility.ParseQueryString(parmList).Get("sessionid");
-                    RetrieveAplus(sessionid, ref sendingerp);
-                    if (sendingerp != "")
+                    RetrieveAplus(sessionid, ref aplusParmList);
+                    if (aplusParmList != "")
                     {
-                        parmList = sendingerp;
+                        parmList = aplusParmList;
                     }
                 }
 
@@ -86,14 +86,14 @@ namespace Dordenor
 
                 HttpContext.Current.Session["parmlist"] = parmList;
             }
-            logger.InfoFormat("Page_Load of Dordenor PanelRequest page: Dordenor URL set as {0}{1}.", dordenorURL, DataEncrytor.Encrypt(parmList));
+            logger.InfoFormat("Page_Load of Dordenor PanelRequest page: Dordenor URL set as {0}{1}.", dordenorURL, dataEncryptor.Encrypt(parmList));
 
             if (!(dordenorURL == null || dordenorURL.Length == 0))
             {
                 if (parmList != "")
                 {
                     logger.DebugFormat("Page_Load of Dordenor PanelRequest page: dordenorURL is {0}.", dordenorURL);
-                    logger.DebugFormat("Page_Load of Dordenor PanelRequest page: parmlist is {0}.", DataEncrytor.Encrypt(parmList));
+                    logger.DebugFormat("Page_Load of Dordenor PanelRequest page: parmlist is {0}.", dataEncryptor.Encrypt(parmList));
                 }
                 else
                 {
