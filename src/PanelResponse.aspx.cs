@@ -35,10 +35,10 @@ namespace Dordenor
             if (IsComplete.Value.Equals("0"))
             {
                 //Read Connection string from config 
-                System.Configuration.ConnectionStringSettingsCollection connSettings1 = System.Configuration.ConfigurationManager.ConnectionStrings;
+                System.Configuration.ConnectionStringSettingsCollection connSettings = System.Configuration.ConfigurationManager.ConnectionStrings;
 
                 //Display ERP type
-                string sendingerp = connSettings1["erp_type"].ToString();
+                string sendingerp = connSettings["erp_type"].ToString();
                 logger.DebugFormat("Page_Load of Dordenor PanelResponse page: ERP is set as {0}.", sendingerp);
 
                 //Get full query sting with response
@@ -128,17 +128,17 @@ namespace Dordenor
                 return;
             }
 
-            string sqlSelect;
+            string sqlUpdate;
 
-            sqlSelect = "UPDATE " + jobLib + ".CPLCK SET C6RURL = @RURL WHERE C6SSID = @SSID";
-            logger.DebugFormat("SubmitAplus: sql is {0}.", sqlSelect);
+            sqlUpdate = "UPDATE " + jobLib + ".CPLCK SET C6RURL = @RURL WHERE C6SSID = @SSID";
+            logger.DebugFormat("SubmitAplus: sql is {0}.", sqlUpdate);
 
             try
             {
                 cnn.ConnectionString = connString;
                 logger.DebugFormat("SubmitAplus: Attempting connection to A+.");
 
-                iDB2Command cmd = new iDB2Command(sqlSelect, cnn);
+                iDB2Command cmd = new iDB2Command(sqlUpdate, cnn);
                 logger.DebugFormat("SubmitAplus: Connection to A+ established.");
 
                 cmd.CommandType = CommandType.Text;
@@ -188,7 +188,6 @@ namespace Dordenor
             Connection conn = new Connection(urlString, userID, password, appServerInfo);
             com.infor.sxproxy.SXTokenGenerateAppObject appObj = null;
 
-            string returnIntfInf = respParms;
             string returnError = "";
             
             try
@@ -196,11 +195,11 @@ namespace Dordenor
                 appObj = new com.infor.sxproxy.SXTokenGenerateAppObject(conn);
                 logger.DebugFormat("SubmitSXe: Connection to SXe appObject established.");
 
-                logger.DebugFormat("SubmitSXe: Dordenor Response is {0}.", new DataEncryptor().Encrypt(returnIntfInf));
+                logger.DebugFormat("SubmitSXe: Dordenor Response is {0}.", new DataEncryptor().Encrypt(respParms));
 
                 com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable tokenfields = new com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable();
                 com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable retuivet = new com.infor.sxproxy.StrongTypesNS.tInfieldvalueDataTable();
-                appObj.sxapiTokenGenerate(returnIntfInf, tokenfields, out returnError, out retuivet);
+                appObj.sxapiTokenGenerate(respParms, tokenfields, out returnError, out retuivet);
 
                 if ((returnError != null) && (returnError.Length > 0))
                 {
